@@ -118,8 +118,8 @@ namespace FlightEquationCSharp
             BallDatabuffer[i].S = Y[7];
             i++;
             bool hasLanded = false;
-            // An elevation of 0 or below lands on the first step, because height drops below 0
-            // while falling.
+            // An elevation of 0 or below lands on the first step when lift is weaker than gravity,
+            // because height drops below 0 while falling.
             while (!hasLanded)
             {
                 timestepTime = i * INTEGRATION_TIMESTEP_SEC; // Calculate time at current timestep
