@@ -163,8 +163,7 @@ namespace FlightEquationCSharp
                 // keeps the landing at the first sample at or below ground.
                 if (b.Y <= 0 && b.Vy < 0)
                 {
-                    double carryFeet = Math.Sqrt(b.Z * b.Z + b.X * b.X); // Carry distance
-                    CarryMeters = Yards2Meters(carryFeet); // Convert to meters
+                    CarryMeters = Math.Sqrt(b.Z * b.Z + b.X * b.X); // Carry distance, already in meters
                     hasLanded = true;
                 }
 
@@ -191,11 +190,6 @@ namespace FlightEquationCSharp
         private static double Feet2Meters(double feet)
         {
             return feet * 0.3048000037670135498046875; // Convert feet to meters
-        }
-
-        private static double Yards2Meters(double x)
-        {
-            return x / 1.09361; // Convert yards to meters
         }
 
         /// <summary>

@@ -49,6 +49,7 @@ namespace FlightEquationCSharp.Tests
             Assert.True(shot.Buffer[shot.Count - 2].Y > 0);
             Assert.True(shot.Landing.Spin < launch.Spin);
             Assert.True(shot.Landing.Z > 200);
+            Assert.Equal(shot.Landing.Z, shot.Carry, 9);
         }
 
         [Fact]
@@ -84,6 +85,7 @@ namespace FlightEquationCSharp.Tests
 
             double distance = Math.Sqrt(turned.Landing.X * turned.Landing.X + turned.Landing.Z * turned.Landing.Z);
             Assert.Equal(straight.Landing.Z, distance, 9);
+            Assert.Equal(distance, turned.Carry, 9);
             Assert.Equal(30, Math.Atan2(turned.Landing.X, turned.Landing.Z) * 180 / Math.PI, 4);
         }
 
