@@ -1,5 +1,4 @@
 using System;
-using FlightEquationCSharp;
 using Xunit;
 
 namespace FlightEquationCSharp.Tests
