@@ -82,11 +82,11 @@ namespace FlightEquationCSharp
             double cosPhi = Math.Cos(spinAxisDeg * CONST_PI / 180);
 
             // convert speed to feet per second
-            double newSpeedY = ballSpeedMps * METERS_TO_FEET;
+            double ballSpeedFps = ballSpeedMps * METERS_TO_FEET;
 
             // calculate initial velocities
-            Y[1] = newSpeedY * Math.Cos(elevationDeg * CONST_PI / 180);
-            Y[2] = newSpeedY * Math.Sin(elevationDeg * CONST_PI / 180);
+            Y[1] = ballSpeedFps * Math.Cos(elevationDeg * CONST_PI / 180);
+            Y[2] = ballSpeedFps * Math.Sin(elevationDeg * CONST_PI / 180);
             Y[3] = 0;
 
             // Assign initial positions and calculate timestep 0 values.
