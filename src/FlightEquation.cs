@@ -132,20 +132,20 @@ namespace FlightEquationCSharp
 
                 // Rotates the position about the launch point. The launch coordinates are
                 // subtracted and then added back, so a nonzero start would still pivot correctly.
-                double newX0 = Y[4] - Z, newY0 = Y[5] - Y0, newZ0 = Y[6] - X;
+                double newZ0 = Y[4] - Z, newY0 = Y[5] - Y0, newX0 = Y[6] - X;
                 
                 // Apply Azimuth rotation
-                ApplyAzimuth(azimuthDeg, ref newX0, ref newY0, ref newZ0);
+                ApplyAzimuth(azimuthDeg, ref newZ0, ref newY0, ref newX0);
                 
-                newX0 += Z;
+                newZ0 += Z;
                 newY0 += Y0;
-                newZ0 += X;
+                newX0 += X;
                 
                 BallDatabuffer[i] = new BallPosition();
                 BallDatabuffer[i].Time = timestepTime;
-                BallDatabuffer[i].X = Feet2Meters(newZ0);
+                BallDatabuffer[i].X = Feet2Meters(newX0);
                 BallDatabuffer[i].Y = Feet2Meters(newY0);
-                BallDatabuffer[i].Z = Feet2Meters(newX0);
+                BallDatabuffer[i].Z = Feet2Meters(newZ0);
                 vX = Y[3];
                 vY = Y[2];
                 vZ = Y[1];
@@ -178,13 +178,13 @@ namespace FlightEquationCSharp
         /// <summary>
         /// Rotates the X/Z pair by the angle in degrees and leaves Y as it is.
         /// </summary>
-        private static void ApplyAzimuth(double rotationAngle, ref double newX, ref double newY, ref double newZ)
+        private static void ApplyAzimuth(double rotationAngle, ref double newZ, ref double newY, ref double newX)
         {
             double rotationInRadians = rotationAngle * CONST_PI / 180.0;
-            double originalX = newX, originalY = newY, originalZ = newZ;
-            newX = originalX * Math.Cos(rotationInRadians) - originalZ * Math.Sin(rotationInRadians);
+            double originalZ = newZ, originalY = newY, originalX = newX;
+            newZ = originalZ * Math.Cos(rotationInRadians) - originalX * Math.Sin(rotationInRadians);
             newY = originalY;
-            newZ = originalX * Math.Sin(rotationInRadians) + originalZ * Math.Cos(rotationInRadians);
+            newX = originalZ * Math.Sin(rotationInRadians) + originalX * Math.Cos(rotationInRadians);
         }
 
         private static double Feet2Meters(double feet)
