@@ -181,9 +181,8 @@ namespace FlightEquationCSharp
         private static void ApplyAzimuth(double rotationAngle, ref double newZ, ref double newY, ref double newX)
         {
             double rotationInRadians = rotationAngle * CONST_PI / 180.0;
-            double originalZ = newZ, originalY = newY, originalX = newX;
+            double originalZ = newZ, originalX = newX;
             newZ = originalZ * Math.Cos(rotationInRadians) - originalX * Math.Sin(rotationInRadians);
-            newY = originalY;
             newX = originalZ * Math.Sin(rotationInRadians) + originalX * Math.Cos(rotationInRadians);
         }
 
